@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 using MvvmCross.Forms.Presenters.Attributes;
 
 using Gallevan.Mobile.Core.Converters;
-using Gallevan.Mobile.Common.Responses;
 
 namespace Gallevan.Mobile.Core.Pages
 {

@@ -18,8 +18,14 @@ namespace Gallevan.Mobile.Core.Pages
         /// </summary>
         public ChangePinViewModel PinViewModel
             => ViewModel as ChangePinViewModel;
+        /// <summary>
+        /// Layout and the four-box old, new and confirm PIN entries come from ChangePinPage.xaml;
+        /// only DONE is bound.
+        /// </summary>
         public ChangePinPage()
         {
+            // Must run first: it builds the XAML tree, so named boxes like Pin1 are null before
+            // it.
             InitializeComponent();
             NavigationPage.SetHasBackButton(this, true);
 

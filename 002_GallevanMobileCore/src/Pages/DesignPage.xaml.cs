@@ -2,16 +2,13 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using MvvmCross.Forms.Views;
-using Gallevan.Mobile.Core.CustomContainers;
 using Gallevan.Mobile.Core.ViewModels;
 
-using Gallevan.Mobile.Common.Models;
 using Gallevan.Mobile.Core.Services;
 using Gallevan.Mobile.Common;
 using System.Net.Http.Headers;
 using System.Net.Http;
 using Gallevan.Mobile.Core.Helpers;
-using MvvmCross.Forms.Concurrency;
 using MvvmCross.Forms.Presenters.Attributes;
 using ZXing.Net.Mobile.Forms;
 using Gallevan.Mobile.Core.Behaviors;

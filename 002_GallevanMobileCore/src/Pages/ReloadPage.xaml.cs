@@ -3,6 +3,7 @@ using MvvmCross.Forms.Views;
 using MvvmCross.Forms.Presenters.Attributes;
 using Gallevan.Mobile.Common;
 using Xamarin.Essentials;
+using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace Gallevan.Mobile.Core.Pages
@@ -11,11 +12,18 @@ namespace Gallevan.Mobile.Core.Pages
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ReloadPage : MvxContentPage<ReloadViewModel>
     {
+        private static ReloadPage instance;
+
+        public ReloadPage()
+        {
+            InitializeComponent();
+            instance = this;
+        }
+
         private void AutoReloadConfigStatus_OnToggled(object sender, Xamarin.Forms.ToggledEventArgs e)
         {
-            // Handler stays wired from the XAML; the bound AutoReloadConfigStatus carries the
-            // state.
-            return;
+            // ReloadViewModel turns auto-reload off on the server when this sends false.
+            MessagingCenter.Send(this, "AutoReloadConfigToggled", e.Value);
         }
 
         private void GetReloadTypeSwitch_OnToggled(object sender, Xamarin.Forms.ToggledEventArgs e)

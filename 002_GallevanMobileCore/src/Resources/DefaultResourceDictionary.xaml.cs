@@ -6,7 +6,6 @@ namespace Gallevan.Mobile.Core.Resources
     /// <summary>
     /// XAML Code-Behind Class for <see cref="DefaultResourceDictionary"/>
     /// </summary>
-    [XamlFilePath("Resources/DefaultResourceDictionary.xaml")]
     public partial class DefaultResourceDictionary : ResourceDictionary
     {
         /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using MvvmCross.Commands;
+using Gallevan.Mobile.Common.MobileApiModels;
 
 namespace Gallevan.Mobile.Core.ViewModels
 {
@@ -58,35 +59,10 @@ namespace Gallevan.Mobile.Core.ViewModels
         }
     }
 
-    public class OffersData
+    /// <summary>
+    /// A design-time offer: the API's offer with its amount text.
+    /// </summary>
+    public class OffersData : GetDiscountsResponse
     {
-        public string Name { get; set; }
-        public decimal Amount { get; set; }
-        public string Description { get; set; }
-        public DateTime EndDate { get; set; }
-        public int DiscountTypeId { get; set; }
-
-        /// <summary>
-        /// Discount types 2 and 4 show currency and 3 shows a percentage; with en-US formatting, 20
-        /// shows as "$20.00 Off " or "20.0 % Off ".
-        /// </summary>
-        public string AmountUI
-        {
-            get
-            {
-                switch (DiscountTypeId)
-                {
-                    case 2:
-                        return $"{Amount:C} Off ";
-                    case 3:
-                        return $"{Amount:N1} % Off ";
-                    case 4:
-                        return $"{Amount:C} Off ";
-                    default:
-                        // Any other type shows the bare amount with no suffix.
-                        return $"{Amount}";
-                }
-            }
-        }
     }
 }

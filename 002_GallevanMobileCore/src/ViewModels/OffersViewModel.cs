@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Gallevan.Mobile.Common.MobileApiModels;
 using Gallevan.Mobile.Core.Helpers;
 using Gallevan.Mobile.Core.Services;
-using Gallevan.Mobile.Core.Views;
 using MvvmCross.Commands;
 using MvvmCross.Logging;
 using MvvmCross.Navigation;

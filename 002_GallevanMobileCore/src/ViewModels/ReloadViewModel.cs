@@ -9,7 +9,6 @@ using Gallevan.Mobile.Core.Converters;
 using Gallevan.Mobile.Core.Helpers;
 using Gallevan.Mobile.Core.Pages;
 using Gallevan.Mobile.Core.Services;
-using Gallevan.Mobile.Core.Services.Models;
 using MvvmCross;
 using MvvmCross.Commands;
 using MvvmCross.Logging;
@@ -135,7 +134,7 @@ namespace Gallevan.Mobile.Core.ViewModels
         private async void OnTransactionResult(TransactionResultMessage obj)
         {
             var dismissTimer = new TimeSpan(0, 0, 5);
-            if (obj.Transactionresult == TransactionResultEnum.TRANSACTION_SUCCEED)
+            if (obj.Transactionresult == TransactionResultEnum.TRANSACTION_SUCCEEDED)
             {
                 SelectedCard = null;
                 SelectedValue = 0;

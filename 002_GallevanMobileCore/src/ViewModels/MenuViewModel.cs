@@ -1,0 +1,11 @@
+using MvvmCross.ViewModels;
+
+namespace Gallevan.Mobile.Core.ViewModels
+{
+    /// <summary>
+    /// The menu tab's view model; the menu holds no commands yet.
+    /// </summary>
+    public class MenuViewModel : MvxViewModel
+    {
+    }
+}
