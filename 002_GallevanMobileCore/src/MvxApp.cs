@@ -37,7 +37,7 @@ namespace Gallevan.Mobile.Core
             // startup, before any view model reads resources.
             AppResources.Culture = Mvx.IoCProvider.Resolve<ILocalizeService>().GetCurrentCultureInfo();
 
-            var client = new ServiceClient("https://api.example/api/");
+            var client = new ServiceClient(System.Environment.GetEnvironmentVariable("GALLEVAN_API_URL") ?? "https://api.example/api/");
             Mvx.IoCProvider.RegisterSingleton<IServiceClient>(client);
 
             // A stored user name sends a returning user straight to login; otherwise the app opens

@@ -347,6 +347,8 @@ namespace Gallevan.Phone
                     return;
                 if (e is Label label && !string.IsNullOrWhiteSpace(TextOf(label)))
                     texts.Add(TextOf(label).Trim());
+                else if (e is Image image && image.Source is FileImageSource file && e == element)
+                    texts.Add(file.File);
                 else if (e is Button button && !string.IsNullOrWhiteSpace(button.Text))
                     texts.Add(button.Text.Trim());
                 foreach (var child in e.LogicalChildren)
