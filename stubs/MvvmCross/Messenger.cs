@@ -1,6 +1,6 @@
 // Stand-in for the MvvmCross Messenger plugin: publish/subscribe by message type, with tags and
-// main-thread delivery (through Xamarin.Forms' Device.BeginInvokeOnMainThread). A subscription lasts
-// until its token is disposed.
+// main-thread delivery (through Xamarin.Forms' Device.BeginInvokeOnMainThread). A weak subscription
+// lasts as long as its token is kept (and not disposed), a strong one until its token is disposed.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -27,10 +27,12 @@ namespace MvvmCross.Plugin.Messenger
     public sealed class MvxSubscriptionToken : IDisposable
     {
         private readonly Action _unsubscribe;
+        private readonly object _keepAlive;
 
-        internal MvxSubscriptionToken(Action unsubscribe)
+        internal MvxSubscriptionToken(Action unsubscribe, object keepAlive)
         {
             _unsubscribe = unsubscribe;
+            _keepAlive = keepAlive;
         }
 
         public void Dispose() => _unsubscribe();
@@ -55,7 +57,18 @@ namespace MvvmCross.Plugin.Messenger
         {
             public Type MessageType;
             public string Tag;
-            public Action<MvxMessage> Deliver;
+            public Action<MvxMessage> Strong;
+            public WeakReference<Action<MvxMessage>> Weak;
+
+            public Action<MvxMessage> Deliver
+            {
+                get
+                {
+                    if (Strong != null)
+                        return Strong;
+                    return Weak.TryGetTarget(out var deliver) ? deliver : null;
+                }
+            }
         }
 
         private readonly object _lock = new object();
@@ -63,45 +76,58 @@ namespace MvvmCross.Plugin.Messenger
 
         public MvxSubscriptionToken Subscribe<TMessage>(Action<TMessage> deliveryAction, MvxReference reference = MvxReference.Weak, string tag = null) where TMessage : MvxMessage
         {
-            return Add<TMessage>(m => deliveryAction((TMessage)m), tag);
+            return Add<TMessage>(m => deliveryAction((TMessage)m), reference, tag);
         }
 
         public MvxSubscriptionToken SubscribeOnMainThread<TMessage>(Action<TMessage> deliveryAction, MvxReference reference = MvxReference.Weak, string tag = null) where TMessage : MvxMessage
         {
-            return Add<TMessage>(m => Device.BeginInvokeOnMainThread(() => deliveryAction((TMessage)m)), tag);
+            return Add<TMessage>(m => Device.BeginInvokeOnMainThread(() => deliveryAction((TMessage)m)), reference, tag);
         }
 
         public bool HasSubscriptionsFor<TMessage>() where TMessage : MvxMessage
         {
             lock (_lock)
-                return _subscriptions.Any(s => s.MessageType == typeof(TMessage));
+                return Live().Any(s => s.MessageType == typeof(TMessage));
         }
 
         public bool HasSubscriptionsForTag<TMessage>(string tag) where TMessage : MvxMessage
         {
             lock (_lock)
-                return _subscriptions.Any(s => s.MessageType == typeof(TMessage) && s.Tag == tag);
+                return Live().Any(s => s.MessageType == typeof(TMessage) && s.Tag == tag);
         }
 
         public void Publish<TMessage>(TMessage message) where TMessage : MvxMessage
         {
-            List<Subscription> targets;
+            List<Action<MvxMessage>> targets;
             lock (_lock)
-                targets = _subscriptions.Where(s => s.MessageType.IsAssignableFrom(message.GetType())).ToList();
-            foreach (var subscription in targets)
-                subscription.Deliver(message);
+                targets = Live().Where(s => s.MessageType.IsAssignableFrom(message.GetType())).Select(s => s.Deliver).ToList();
+            foreach (var deliver in targets)
+                deliver?.Invoke(message);
         }
 
-        private MvxSubscriptionToken Add<TMessage>(Action<MvxMessage> deliver, string tag)
+        /// <summary>
+        /// Drops the weak subscriptions whose tokens are gone.
+        /// </summary>
+        private List<Subscription> Live()
         {
-            var subscription = new Subscription { MessageType = typeof(TMessage), Tag = tag, Deliver = deliver };
+            _subscriptions.RemoveAll(s => s.Deliver == null);
+            return _subscriptions;
+        }
+
+        private MvxSubscriptionToken Add<TMessage>(Action<MvxMessage> deliver, MvxReference reference, string tag)
+        {
+            var subscription = new Subscription { MessageType = typeof(TMessage), Tag = tag };
+            if (reference == MvxReference.Strong)
+                subscription.Strong = deliver;
+            else
+                subscription.Weak = new WeakReference<Action<MvxMessage>>(deliver);
             lock (_lock)
                 _subscriptions.Add(subscription);
             return new MvxSubscriptionToken(() =>
             {
                 lock (_lock)
                     _subscriptions.Remove(subscription);
-            });
+            }, deliver);
         }
     }
 }

@@ -83,6 +83,10 @@ namespace Gallevan.Phone
             var space = line.IndexOf(' ');
             var command = space < 0 ? line : line.Substring(0, space);
             var rest = space < 0 ? string.Empty : line.Substring(space + 1).Trim();
+            // As a phone's runtime would in time: what no screen holds any more is collected.
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            GC.Collect();
             try
             {
                 Run(command.ToLowerInvariant(), rest);
@@ -225,7 +229,7 @@ namespace Gallevan.Phone
                     lines.Add($"[picker {picker.Title ?? NameOf(picker)}] {picker.SelectedItem}");
                     return;
                 case Button button:
-                    lines.Add($"[button{(button.IsEnabled ? "" : " disabled")}] {button.Text ?? NameOf(button)}");
+                    lines.Add($"[button{(button.IsEnabled ? "" : " disabled")}] {ButtonName(button)}");
                     return;
                 case ImageButton imageButton:
                     lines.Add($"[button] {NameOf(imageButton)}");
@@ -282,7 +286,7 @@ namespace Gallevan.Phone
             _listItems.Clear();
             var visible = Visible();
 
-            var button = visible.OfType<Button>().FirstOrDefault(b => Is(b.Text, text) || Is(NameOf(b), text));
+            var button = visible.OfType<Button>().FirstOrDefault(b => Is(ButtonName(b), text) || Is(NameOf(b), text));
             if (button != null)
             {
                 if (!button.IsEnabled)
@@ -356,6 +360,11 @@ namespace Gallevan.Phone
             }
             Collect(element);
             return texts;
+        }
+
+        private static string ButtonName(Button button)
+        {
+            return !string.IsNullOrEmpty(button.Text) ? button.Text : NameOf(button) ?? (button.ImageSource as FileImageSource)?.File;
         }
 
         private static IEnumerable<string> NearbyTexts(Element element) => element.Parent == null ? Enumerable.Empty<string>() : Texts(element.Parent);

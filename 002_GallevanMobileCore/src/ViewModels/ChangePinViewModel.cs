@@ -31,9 +31,8 @@ namespace Gallevan.Mobile.Core.ViewModels
 
         public override async Task Initialize()
         {
-            // Awaiting an empty Task.Run only hops to the thread pool and back; base.Initialize
-            // still runs after it.
-            await Task.Run(() => {});
+            // The old PIN typed on this screen is checked against the user's PIN on the server.
+            await Task.Run(() => { UserPin = _accountService.GetUserPIN().userPin; });
             await base.Initialize();
         }
 
@@ -155,8 +154,7 @@ namespace Gallevan.Mobile.Core.ViewModels
         }
 
         /// <summary>
-        /// The setter is private and this class never calls it, so UserPin stays at its default
-        /// value.
+        /// The user's current PIN, loaded in Initialize.
         /// </summary>
         public string UserPin
         {

@@ -44,6 +44,7 @@ namespace Gallevan.Mobile.Core.ViewModels
             }
         }
         private readonly MvxSubscriptionToken _token;
+        private readonly MvxSubscriptionToken _closePointToken;
         private bool showAdvantage;
         private bool showJoinNow;
 
@@ -60,6 +61,13 @@ namespace Gallevan.Mobile.Core.ViewModels
             if (!messenger.HasSubscriptionsForTag<CloseAllMessage>(tag))
             {
                 _token = messenger.SubscribeOnMainThread<CloseAllMessage>(Close, tag: tag);
+            }
+
+            // HomeViewModel publishes ClosePointMessage when loyalty goes off, and the tab closes.
+            string closePointTag = "PointsViewModelClosePointTag";
+            if (!messenger.HasSubscriptionsForTag<ClosePointMessage>(closePointTag))
+            {
+                _closePointToken = messenger.SubscribeOnMainThread<ClosePointMessage>(OnLoyaltyEnabledChange, tag: closePointTag);
             }
         }
 
