@@ -22,6 +22,7 @@ namespace Gallevan.Phone
         private readonly List<Timer> _timers = new List<Timer>();
         private readonly Stopwatch _clock = Stopwatch.StartNew();
         private TimeSpan _skipped = TimeSpan.Zero;
+        private int _idleBusy = BusyPoolThreads();
 
         public MainThread()
         {
@@ -179,11 +180,21 @@ namespace Gallevan.Phone
             }
         }
 
-        private static bool BackgroundBusy()
+        /// <summary>
+        /// Pool threads at work beyond the fewest ever seen busy (a test runner keeps some busy).
+        /// </summary>
+        private bool BackgroundBusy()
+        {
+            var busy = BusyPoolThreads();
+            _idleBusy = Math.Min(_idleBusy, busy);
+            return ThreadPool.PendingWorkItemCount > 0 || busy > _idleBusy;
+        }
+
+        private static int BusyPoolThreads()
         {
             ThreadPool.GetAvailableThreads(out var workers, out var io);
             ThreadPool.GetMaxThreads(out var maxWorkers, out var maxIo);
-            return ThreadPool.PendingWorkItemCount > 0 || maxWorkers - workers > 0;
+            return maxWorkers - workers;
         }
     }
 }
