@@ -12,7 +12,7 @@ namespace Gallevan.Tests
     /// </summary>
     public sealed class TestApp : IDisposable
     {
-        public const string DemoEmail = "demo@gallevan.example";
+        public const string DemoEmail = "demo@gallevan.test";
         public const string DemoPassword = "Passw0rd!";
 
         private readonly StringWriter _output = new StringWriter();
