@@ -58,7 +58,7 @@ namespace Gallevan.MobileApi
             {
                 if (State.FindUser(request.email) != null)
                     State.SendEmail(request.email, "Reset your Gallevan password with the link in this email.");
-                return Results.Ok(new MobileResetPasswordResponse { IsSuccess = true });
+                return Results.Ok(new MobileResetPasswordResponse());
             });
             PostAnonymous<EmailVerificationRequest>(api, MobileApiEndpoints.EMAILVERIFICATIONCODE, (http, request) =>
             {
@@ -111,7 +111,7 @@ namespace Gallevan.MobileApi
             Put<SetUserPinRequest>(api, MobileApiEndpoints.SETUSERPIN, (user, request) =>
             {
                 user.Pin = request.userPin;
-                return Results.Ok(new SetUserPinResponse { result = true });
+                return Results.Ok(new SetUserPinResponse());
             });
 
             Get(api, MobileApiEndpoints.GETHISTORY, user => Results.Ok(user.History.OrderByDescending(h => h.transactionDate).ToList()));
@@ -133,7 +133,6 @@ namespace Gallevan.MobileApi
                 {
                     new MerchantAward
                     {
-                        merchantName = State.OperatorName,
                         awardDetails = State.LoyaltyAwards.Select(a => new AwardDetail { awardDefinitionID = a.AwardDefinitionID, awardDescription = a.AwardDescription, Award = a.Award, pointsNeeded = a.PointsNeeded }).ToList()
                     }
                 }
@@ -161,7 +160,7 @@ namespace Gallevan.MobileApi
                 var removed = user.StoredCards.RemoveAll(c => c.cardID == request.cardID) > 0;
                 if (removed && user.AutoRecharge.CardID == request.cardID)
                     user.AutoRecharge = new GetAutoRechargeSettingsResponse { CardID = "0", ReloadAmount = "0", ReloadThreshold = "0" };
-                return removed ? Results.Ok(new DeleteStoredCardResponse { result = true }) : Refuse("No such card.");
+                return removed ? Results.Ok(new DeleteStoredCardResponse()) : Refuse("No such card.");
             });
             Get(api, MobileApiEndpoints.GETRELOADDENOMINATIONS, user => Results.Ok(new GetReloadDenominationsResponse { reloadDenominationsWithBonuses = State.ReloadDenominations }));
             api.MapGet("v1/getGGE4Parameters/{denomination}", (HttpContext http, int denomination) => WithUser(http, user => Results.Ok(GatewayParameters(http, user, denomination))));
@@ -181,7 +180,7 @@ namespace Gallevan.MobileApi
             Post<ChargeAdvantageRequest>(api, MobileApiEndpoints.CHARGEADVANTAGE, (user, request) =>
             {
                 var charge = Charge(user, request.ReloadAmount.ToString(CultureInfo.InvariantCulture), "advantage");
-                return Results.Ok(new AdvantageReloadResponse { Approved = charge.Approved, NewBalance = user.Balance });
+                return charge.Approved ? Results.Ok(new AdvantageReloadResponse()) : Refuse(charge.Message);
             });
             Get(api, MobileApiEndpoints.GETAUTORECHARGESETTINGS, user => Results.Ok(user.AutoRecharge));
             Put<SetAutoRechargeSettingsRequest>(api, MobileApiEndpoints.SETAUTORECHARGESETTINGS, (user, request) =>

@@ -146,26 +146,15 @@ namespace MvvmCross.ViewModels
         }
     }
 
+    /// <summary>
+    /// A request a view model raises for its view to carry out.
+    /// </summary>
     public interface IMvxInteraction<T>
     {
-        event EventHandler<MvxValueEventArgs<T>> Requested;
-    }
-
-    public class MvxValueEventArgs<T> : EventArgs
-    {
-        public MvxValueEventArgs(T value)
-        {
-            Value = value;
-        }
-
-        public T Value { get; }
     }
 
     public class MvxInteraction<T> : IMvxInteraction<T>
     {
-        public event EventHandler<MvxValueEventArgs<T>> Requested;
-
-        public void Raise(T request) => Requested?.Invoke(this, new MvxValueEventArgs<T>(request));
     }
 
     public interface IMvxViewModelLocator

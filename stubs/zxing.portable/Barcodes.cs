@@ -3,11 +3,7 @@ namespace ZXing
 {
     public enum BarcodeFormat
     {
-        QR_CODE,
-        CODE_39,
-        CODE_128,
-        EAN_13,
-        UPC_A
+        CODE_128
     }
 }
 
@@ -17,7 +13,5 @@ namespace ZXing.Common
     {
         public int Width { get; set; }
         public int Height { get; set; }
-        public int Margin { get; set; }
-        public bool PureBarcode { get; set; }
     }
 }

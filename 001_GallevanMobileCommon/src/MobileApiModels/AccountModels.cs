@@ -71,7 +71,6 @@ namespace Gallevan.Mobile.Common.MobileApiModels
 
     public class MobileResetPasswordResponse
     {
-        public bool IsSuccess { get; set; }
     }
 
     public class EmailVerificationRequest
@@ -101,7 +100,6 @@ namespace Gallevan.Mobile.Common.MobileApiModels
 
     public class SetUserPinResponse
     {
-        public bool result { get; set; }
     }
 
     public class GetBalancePointsRequest

@@ -20,7 +20,6 @@ namespace Gallevan.Mobile.Common.MobileApiModels
 
     public class MerchantAward
     {
-        public string merchantName { get; set; }
         public List<AwardDetail> awardDetails { get; set; }
     }
 

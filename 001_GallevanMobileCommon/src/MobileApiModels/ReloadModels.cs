@@ -21,7 +21,6 @@ namespace Gallevan.Mobile.Common.MobileApiModels
 
     public class DeleteStoredCardResponse
     {
-        public bool result { get; set; }
     }
 
     public class GetReloadDenominationsRequest
@@ -100,8 +99,6 @@ namespace Gallevan.Mobile.Common.MobileApiModels
 
     public class AdvantageReloadResponse
     {
-        public bool Approved { get; set; }
-        public decimal NewBalance { get; set; }
     }
 
     public class GetAutoRechargeSettingsRequest
