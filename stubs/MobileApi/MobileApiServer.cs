@@ -368,37 +368,33 @@ namespace Gallevan.MobileApi
 
         private void Post<TRequest>(RouteGroupBuilder api, string route, Func<User, TRequest, IResult> handle)
         {
-            api.MapPost(route, async (HttpContext http) =>
-            {
-                var request = await http.Request.ReadFromJsonAsync<TRequest>();
-                return WithUser(http, user => handle(user, request));
-            });
+            WithBody<TRequest>(api, "POST", route, (http, request) => WithUser(http, user => handle(user, request)));
         }
 
         private void Put<TRequest>(RouteGroupBuilder api, string route, Func<User, TRequest, IResult> handle)
         {
-            api.MapPut(route, async (HttpContext http) =>
-            {
-                var request = await http.Request.ReadFromJsonAsync<TRequest>();
-                return WithUser(http, user => handle(user, request));
-            });
+            WithBody<TRequest>(api, "PUT", route, (http, request) => WithUser(http, user => handle(user, request)));
         }
 
         private void PostAnonymous<TRequest>(RouteGroupBuilder api, string route, Func<HttpContext, TRequest, IResult> handle)
         {
-            api.MapPost(route, async (HttpContext http) =>
-            {
-                var request = await http.Request.ReadFromJsonAsync<TRequest>();
-                return Anonymous(http, handle, request);
-            });
+            WithBody<TRequest>(api, "POST", route, (http, request) => Anonymous(http, handle, request));
         }
 
         private void PutAnonymous<TRequest>(RouteGroupBuilder api, string route, Func<HttpContext, TRequest, IResult> handle)
         {
-            api.MapPut(route, async (HttpContext http) =>
+            WithBody<TRequest>(api, "PUT", route, (http, request) => Anonymous(http, handle, request));
+        }
+
+        /// <summary>
+        /// A route whose JSON body is read into TRequest before it is handled.
+        /// </summary>
+        private static void WithBody<TRequest>(RouteGroupBuilder api, string method, string route, Func<HttpContext, TRequest, IResult> handle)
+        {
+            api.MapMethods(route, new[] { method }, async (HttpContext http) =>
             {
                 var request = await http.Request.ReadFromJsonAsync<TRequest>();
-                return Anonymous(http, handle, request);
+                return handle(http, request);
             });
         }
 
