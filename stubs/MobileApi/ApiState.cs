@@ -1,6 +1,7 @@
 // Mobile API stand-in: the operator's catalog and the users, loaded from the data file and changed
 // by the calls.
 using System.Text.Json;
+using System.Text.Json.Serialization;
 using Gallevan.Mobile.Common.MobileApiModels;
 
 namespace Gallevan.MobileApi
@@ -67,6 +68,7 @@ namespace Gallevan.MobileApi
         /// <summary>
         /// Charging a card is billing: declined unless a test's own call sets this.
         /// </summary>
+        [JsonIgnore]
         public bool ApproveCharges { get; set; }
 
         /// <summary>

@@ -1,5 +1,5 @@
 // Phone stand-in: sets the app up as a platform head does, then shows the page on top as text and
-// carries out a user's typed commands (see DESIGN.md and the README).
+// carries out a user's typed commands (see the README).
 using System;
 using System.Collections;
 using System.Collections.Generic;
