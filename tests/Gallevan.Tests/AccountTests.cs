@@ -1,3 +1,5 @@
+using Gallevan.Mobile.Core.ViewModels;
+using Xamarin.Forms;
 using Xunit;
 
 namespace Gallevan.Tests
@@ -104,6 +106,17 @@ namespace Gallevan.Tests
             Assert.Contains("== PURCHASE: $2.50 ==", app.Screen);
             Assert.Contains("Items: Sparkling Water, Granola Bar", app.Screen);
             Assert.DoesNotContain("Payment:", app.Screen);
+
+            // The password was changed elsewhere: the server refuses the next calls.
+            app.Demo.Password = "Changed1!";
+            app.Do("back", "tap lstHistory");
+            Assert.Contains("[toast] Error while trying to retreive offers.", app.NewOutput());
+            Assert.False(app.Shown.FindByName<ListView>("lstHistory").IsRefreshing);
+
+            app.Do("tap 11/28/2026  recharge  15.00");
+            Assert.Contains("== RECHARGE: $15.00 ==", app.Screen);
+            Assert.Contains("[toast] Error while trying to retreive offers.", app.NewOutput());
+            Assert.False(((AccountHistoryDetailsViewModel)app.Shown.BindingContext).IsRefreshing);
         }
 
         [Fact]

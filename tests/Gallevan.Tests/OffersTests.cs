@@ -1,3 +1,4 @@
+using Xamarin.Forms;
 using Xunit;
 
 namespace Gallevan.Tests
@@ -16,6 +17,12 @@ namespace Gallevan.Tests
             app.Do("tap lstOffers");
             Assert.DoesNotContain("Fresh Salads", app.Screen);
             Assert.Contains("Cold Drinks", app.Screen);
+
+            // The password was changed elsewhere: the server refuses the refresh.
+            app.Demo.Password = "Changed1!";
+            app.Do("tap lstOffers");
+            Assert.Contains("[alert] Points Error: Error while trying to retrieve offers .", app.NewOutput());
+            Assert.False(app.Shown.FindByName<ListView>("lstOffers").IsRefreshing);
         }
     }
 }

@@ -23,12 +23,9 @@ namespace Gallevan.Mobile.Core.Pages
             InitializeComponent();
             NavigationPage.SetHasNavigationBar(this, false);
             IMvxMessenger messenger = MvvmCross.Mvx.IoCProvider.Resolve<IMvxMessenger>();
-            // Only the first subscriber is registered, so a later HomePage instance gets no change
-            // notices while an earlier subscription is still alive.
-            if (!messenger.HasSubscriptionsFor<ShowAdvantageChangeMessage>())
-            {
-                _token = messenger.SubscribeOnMainThread<ShowAdvantageChangeMessage>(OnAdvantageChange);
-            }
+            // Each page subscribes with its own token, so a new HomePage gets the change notices
+            // even while an earlier page's subscription is still alive.
+            _token = messenger.SubscribeOnMainThread<ShowAdvantageChangeMessage>(OnAdvantageChange);
         }
 
         private void OnAdvantageChange(ShowAdvantageChangeMessage obj)

@@ -67,9 +67,6 @@ namespace Gallevan.Mobile.Core.Pages
                 this.lblBalance.FontSize = ScreenSizeFontSizeConverter.Convert(this.lblBalance.FontSize);
                 this.lblHeader.FontSize = ScreenSizeFontSizeConverter.Convert(this.lblHeader.FontSize);
                 this.lblHeaderAdvantage.FontSize = ScreenSizeFontSizeConverter.Convert(this.lblHeaderAdvantage.FontSize);
-                // lblHeader is converted a second time here, so its font is scaled twice while the
-                // other labels are scaled once.
-                this.lblHeader.FontSize = ScreenSizeFontSizeConverter.Convert(this.lblHeader.FontSize);
                 this.lblHeaderjoin.FontSize = ScreenSizeFontSizeConverter.Convert(this.lblHeaderjoin.FontSize);
                 this.lblJoin.FontSize = ScreenSizeFontSizeConverter.Convert(this.lblJoin.FontSize);
                 this.lblmember.FontSize = ScreenSizeFontSizeConverter.Convert(this.lblmember.FontSize);

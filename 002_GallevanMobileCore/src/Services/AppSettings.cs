@@ -99,12 +99,11 @@ namespace Gallevan.Mobile.Core.Services
                 // so subscribers have to read the property itself.
                 if (IsLoyaltyEnabled != value) // only notify up the chain when we have a change
                 {
+                    isLoyaltyEnabled = value;
                     // Resolving the messenger here requires the MvvmCross IoC container to be set
                     // up before the first change.
                     Mvx.IoCProvider.Resolve<IMvxMessenger>().Publish(new LoyaltyChangeMessage(this));
                 }
-
-                isLoyaltyEnabled = value;
             }
         }
 

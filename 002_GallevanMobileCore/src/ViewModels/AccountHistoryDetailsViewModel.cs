@@ -130,8 +130,6 @@ namespace Gallevan.Mobile.Core.ViewModels
                 // keys the detail request.
                 Details = _accountService.GetAccountHistoryDetail(Details.transactionID);
                 RaisePropertyChanged(() => HistoryTitle);
-                // IsRefreshing is only cleared on success; after an exception it stays true.
-                IsRefreshing = false;
 
 
             }
@@ -141,6 +139,7 @@ namespace Gallevan.Mobile.Core.ViewModels
                 UserDialogs.Toast("Error while trying to retreive offers.");
 
             }
+            IsRefreshing = false;
         }
 
         public override void ViewAppearing()

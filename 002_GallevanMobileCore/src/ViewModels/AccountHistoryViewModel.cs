@@ -74,7 +74,6 @@ namespace Gallevan.Mobile.Core.ViewModels
             {
                 IsRefreshing = true;
                 History = _accountService.GetAccountHistory();
-                IsRefreshing = false;
 
 
             }
@@ -84,6 +83,7 @@ namespace Gallevan.Mobile.Core.ViewModels
                 UserDialogs.Toast("Error while trying to retreive offers.");
 
             }
+            IsRefreshing = false;
         }
 
         public override void ViewAppearing()

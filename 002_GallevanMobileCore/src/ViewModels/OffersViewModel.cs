@@ -84,7 +84,6 @@ namespace Gallevan.Mobile.Core.ViewModels
 				// The setter compares references: a new list always raises a change, the same list
 				// instance never does.
 				Offers = offers;
-				IsRefreshing = false;
 			}
 			catch (Exception exc)
 			{
@@ -92,6 +91,7 @@ namespace Gallevan.Mobile.Core.ViewModels
 				Log.ErrorException("Error when retrieving offers", exc);
 				UserDialogs.Alert("Error while trying to retrieve offers .", "Points Error", "OK");
 			}
+			IsRefreshing = false;
 		}
 
 		#region CommandMethods

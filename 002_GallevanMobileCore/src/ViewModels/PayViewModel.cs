@@ -118,6 +118,7 @@ namespace Gallevan.Mobile.Core.ViewModels
                 }
             }
 
+            await SetScancodeView();
             await this.RaiseAllPropertiesChanged();
         }
 
@@ -159,8 +160,8 @@ namespace Gallevan.Mobile.Core.ViewModels
             base.ViewAppearing();
             SetBrightness(true);
            
-            await SetScancodeView();
             await LoadMobileScancode();
+            await SetScancodeView();
             await RaisePropertyChanged(nameof(Scancode));
             await RaisePropertyChanged(nameof(UserBalance));
             await RaisePropertyChanged(nameof(IsErroredBalanceResponse));

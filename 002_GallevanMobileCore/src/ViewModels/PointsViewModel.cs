@@ -320,7 +320,7 @@ namespace Gallevan.Mobile.Core.ViewModels
 
         private void SetImageLevels()
         {
-            if (RewardStatus == null)
+            if (RewardStatus == null || RewardStatus.Count == 0)
             {
                 return;
             }
@@ -328,8 +328,8 @@ namespace Gallevan.Mobile.Core.ViewModels
             // The highest Points value marks the top band. At or above it, the last entry in the
             // list is used. Otherwise, exactly one band must satisfy StartPoints <= UserPoints <=
             // Points, or Single throws. For example, with bands 0–99 and 100–499, 150 points
-            // selects the second band and 600 points selects the last entry. An empty list makes
-            // Max throw.
+            // selects the second band and 600 points selects the last entry. An empty list shows
+            // no level.
             var maxPoint = RewardStatus.Max(x => x.Points);
 
             if (UserPoints >= maxPoint)
@@ -433,8 +433,10 @@ namespace Gallevan.Mobile.Core.ViewModels
                     Log.ErrorException("Error when trying to retrieve rewards", ex);
                     UserDialogs.Toast("Error while trying to retrieve rewards .");
                 }
-
-                IsRefreshing = false;
+                finally
+                {
+                    IsRefreshing = false;
+                }
             });
         }
 
