@@ -68,10 +68,10 @@ namespace Gallevan.Mobile.Core.ViewModels
 
         /// <summary>
         /// The local part allows letters, digits and _ - . +; the domain is either dotted labels or
-        /// a bracketed IPv4 prefix, ending in a 2–4 letter suffix or 1–3 digits.
+        /// a bracketed IPv4 prefix, ending in a suffix of two or more letters or 1–3 digits.
         /// </summary>
         [Required(ErrorMessage = "Email is required")]
-        [RegularExpression(@"^([a-zA-Z0-9_\-\.\+]+)@((\[[0-9]{1,3}\.[0-9]{1,3}\.[0-9]{1,3}\.)|(([a-zA-Z0-9\-]+\.)+))([a-zA-Z]{2,4}|[0-9]{1,3})(\]?)$", ErrorMessage = "Invalid Email address")]
+        [RegularExpression(@"^([a-zA-Z0-9_\-\.\+]+)@((\[[0-9]{1,3}\.[0-9]{1,3}\.[0-9]{1,3}\.)|(([a-zA-Z0-9\-]+\.)+))([a-zA-Z]{2,}|[0-9]{1,3})(\]?)$", ErrorMessage = "Invalid Email address")]
         public string Email
         {
             get => _email;

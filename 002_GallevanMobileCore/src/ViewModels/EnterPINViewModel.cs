@@ -129,7 +129,7 @@ namespace Gallevan.Mobile.Core.ViewModels
 		private string _email;
 
 		[Required(ErrorMessage = "Email is required")]
-		[RegularExpression("^([a-zA-Z0-9_\\-\\.\\+]+)@((\\[[0-9]{1,3}\\.[0-9]{1,3}\\.[0-9]{1,3}\\.)|(([a-zA-Z0-9\\-]+\\.)+))([a-zA-Z]{2,4}|[0-9]{1,3})(\\]?)$", ErrorMessage = "Invalid Email address")]
+		[RegularExpression("^([a-zA-Z0-9_\\-\\.\\+]+)@((\\[[0-9]{1,3}\\.[0-9]{1,3}\\.[0-9]{1,3}\\.)|(([a-zA-Z0-9\\-]+\\.)+))([a-zA-Z]{2,}|[0-9]{1,3})(\\]?)$", ErrorMessage = "Invalid Email address")]
 		public string Email
 		{
 			get => _email;

@@ -50,9 +50,9 @@ namespace Gallevan.Mobile.Core.ViewModels
                 _closetoken = messenger.SubscribeOnMainThread<CloseAllMessage>(Close, tag: CloseTag);
             }
 
-            if (!messenger.HasSubscriptionsForTag<ScancodeChangeMessage>(scancodeAddedTag))
+            if (!messenger.HasSubscriptionsForTag<ScancodeAddedMessage>(scancodeAddedTag))
             {
-                _scancodeToken = messenger.SubscribeOnMainThread<ScancodeAddedMessage>(ScancodeAdded);
+                _scancodeToken = messenger.SubscribeOnMainThread<ScancodeAddedMessage>(ScancodeAdded, tag: scancodeAddedTag);
             }
 
             if (!messenger.HasSubscriptionsForTag<ScancodeChangeMessage>(scancodeAddedTag))

@@ -151,9 +151,9 @@ namespace Gallevan.Mobile.Core.ViewModels
                             if (registrationResult) {
                                 SetBusy(false, "Registering User");
                                 SetBusy(true, "Sending Email Verification");
-                                // SendVerifyEmail is called synchronously on the calling thread,
-                                // after the registration task has completed.
-                                var svcResponse = Mvx.IoCProvider.Resolve<IAuthenticationService>().SendVerifyEmail(Email);
+                                // SendVerifyEmail is synchronous too, so it also runs on a worker
+                                // thread, after the registration task has completed.
+                                var svcResponse = await Task.Run(() => Mvx.IoCProvider.Resolve<IAuthenticationService>().SendVerifyEmail(Email));
                                 SetBusy(false, "Sending Email Verification");
 
                                 if (svcResponse.IsSuccess) {

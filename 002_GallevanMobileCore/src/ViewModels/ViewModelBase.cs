@@ -402,7 +402,7 @@ namespace Gallevan.Mobile.Core.ViewModels
             {
                 fileStore.TryReadTextFile(REGISTERED_PATH, out registered);
             }
-            return registered;
+            return registered ?? string.Empty;
         }
 
         /// <summary>
