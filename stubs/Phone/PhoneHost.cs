@@ -171,9 +171,12 @@ namespace Gallevan.Phone
 
         private static NavigationPage Navigation => Application.Current?.MainPage as NavigationPage;
 
-        private static Page Top => Navigation?.CurrentPage;
+        public static Page Top => Navigation?.CurrentPage;
 
-        private static Page Shown => Top is TabbedPage tabbed ? tabbed.CurrentPage : Top;
+        /// <summary>
+        /// The page on top, or the tab it shows.
+        /// </summary>
+        public static Page Shown => Top is TabbedPage tabbed ? tabbed.CurrentPage : Top;
 
         /// <summary>
         /// The page on top: its title, the tabs, then each visible element in visual-tree order.

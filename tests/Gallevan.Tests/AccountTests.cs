@@ -1,4 +1,5 @@
 using Gallevan.Mobile.Core.ViewModels;
+using Gallevan.Phone;
 using Xamarin.Forms;
 using Xunit;
 
@@ -111,12 +112,12 @@ namespace Gallevan.Tests
             app.Demo.Password = "Changed1!";
             app.Do("back", "tap lstHistory");
             Assert.Contains("[toast] Error while trying to retreive offers.", app.NewOutput());
-            Assert.False(app.Shown.FindByName<ListView>("lstHistory").IsRefreshing);
+            Assert.False(PhoneHost.Shown.FindByName<ListView>("lstHistory").IsRefreshing);
 
             app.Do("tap 11/28/2026  recharge  15.00");
             Assert.Contains("== RECHARGE: $15.00 ==", app.Screen);
             Assert.Contains("[toast] Error while trying to retreive offers.", app.NewOutput());
-            Assert.False(((AccountHistoryDetailsViewModel)app.Shown.BindingContext).IsRefreshing);
+            Assert.False(((AccountHistoryDetailsViewModel)PhoneHost.Shown.BindingContext).IsRefreshing);
         }
 
         [Fact]

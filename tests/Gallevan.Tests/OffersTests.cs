@@ -1,3 +1,4 @@
+using Gallevan.Phone;
 using Xamarin.Forms;
 using Xunit;
 
@@ -22,7 +23,7 @@ namespace Gallevan.Tests
             app.Demo.Password = "Changed1!";
             app.Do("tap lstOffers");
             Assert.Contains("[alert] Points Error: Error while trying to retrieve offers .", app.NewOutput());
-            Assert.False(app.Shown.FindByName<ListView>("lstOffers").IsRefreshing);
+            Assert.False(PhoneHost.Shown.FindByName<ListView>("lstOffers").IsRefreshing);
         }
     }
 }

@@ -1,3 +1,4 @@
+using Gallevan.Phone;
 using Xamarin.Forms;
 using Xunit;
 
@@ -13,7 +14,7 @@ namespace Gallevan.Tests
             Assert.Contains("Silver Level\n180\npoints", app.Screen);
             Assert.Contains("[item] $1 Market Credit | Redeem 100 points for $1.00 on your account", app.Screen);
             // Both header labels share one style and are scaled once.
-            Assert.Equal(app.Shown.FindByName<Label>("lblHeaderAdvantage").FontSize, app.Shown.FindByName<Label>("lblHeader").FontSize);
+            Assert.Equal(PhoneHost.Shown.FindByName<Label>("lblHeaderAdvantage").FontSize, PhoneHost.Shown.FindByName<Label>("lblHeader").FontSize);
 
             app.Do("tap $6 Market Credit");
             Assert.Contains("please redeem them at the Kiosk", app.NewOutput());
@@ -48,7 +49,7 @@ namespace Gallevan.Tests
             app.SignIn().Do("tab Points");
             Assert.Contains("[button disabled] Join Now", app.Screen);
 
-            var home = (TabbedPage)app.Top;
+            var home = (TabbedPage)PhoneHost.Top;
             var tabChanges = 0;
             home.CurrentPageChanged += (sender, args) => tabChanges++;
             app.Do("toggle I accept the Terms of use", "tap Join Now");

@@ -1,7 +1,6 @@
 using System.Globalization;
 using Gallevan.MobileApi;
 using Gallevan.Phone;
-using Xamarin.Forms;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -59,13 +58,6 @@ namespace Gallevan.Tests
         }
 
         public string Screen => string.Join("\n", Phone.Screen());
-
-        public Page Top => ((NavigationPage)Application.Current.MainPage).CurrentPage;
-
-        /// <summary>
-        /// The page on top, or the tab it shows.
-        /// </summary>
-        public Page Shown => Top is TabbedPage tabs ? tabs.CurrentPage : Top;
 
         /// <summary>
         /// What the device printed since the last call.
