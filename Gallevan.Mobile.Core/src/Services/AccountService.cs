@@ -1,4 +1,5 @@
 using Gallevan.Mobile.Common;
+using Gallevan.Mobile.Common.MobileApi;
 using Gallevan.Mobile.Common.MobileApiModels;
 using System.Collections.Generic;
 using System.Linq;
@@ -20,7 +21,7 @@ namespace Gallevan.Mobile.Core.Services
 
         public GetBalancePointsResponse GetBalancePoints(string scancode)
         {
-            return _svcClient.Post<GetBalancePointsRequest, GetBalancePointsResponse>("v1/getBalancePoints", new GetBalancePointsRequest { ScanCode = scancode });
+            return _svcClient.Post<GetBalancePointsRequest, GetBalancePointsResponse>(MobileApiEndpoints.GETBALANCEPOINTS, new GetBalancePointsRequest { ScanCode = scancode });
         }
 
         public string GetScancode()
@@ -36,7 +37,7 @@ namespace Gallevan.Mobile.Core.Services
 
         public bool RegisterUser(string firstName, string lastName, string password, string email, string phone)
         {
-            var result = _svcClient.Post<CreateProfileRequest, AdvantageNewUserResponse>("v1/createProfile", new CreateProfileRequest { email = email, firstName = firstName, lastName = lastName, password = password, phoneNumber = phone});
+            var result = _svcClient.Post<CreateProfileRequest, AdvantageNewUserResponse>(MobileApiEndpoints.CREATEPROFILE, new CreateProfileRequest { email = email, firstName = firstName, lastName = lastName, password = password, phoneNumber = phone});
 
             // A null result leaves any scancode from an earlier registration in place.
             if (result != null)
@@ -52,24 +53,24 @@ namespace Gallevan.Mobile.Core.Services
 
         public bool JoinLoyaltyNow(string mobileScanCode)
         {
-            return _svcClient.Post<JoinNowRequest, bool>("v1/JoinLoyalty", new JoinNowRequest { MobileScanCode = mobileScanCode });
+            return _svcClient.Post<JoinNowRequest, bool>(MobileApiEndpoints.JOINLOYALTY, new JoinNowRequest { MobileScanCode = mobileScanCode });
         }
 
         public List<GetDiscountsResponse> GetOffers()
         {
-            return _svcClient.Get<GetDiscountsRequest, List<GetDiscountsResponse>>("v1/getDiscounts", new GetDiscountsRequest());
+            return _svcClient.Get<GetDiscountsRequest, List<GetDiscountsResponse>>(MobileApiEndpoints.GETDISCOUNTS, new GetDiscountsRequest());
         }
 
         public RewardsResponse GetLoyaltyRewards(string mobileScancode)
         {
-            return _svcClient.Post<GetLoyaltyRewardsRequest, RewardsResponse>("v1/getLoyaltyRewards", new GetLoyaltyRewardsRequest { ScanCode = mobileScancode });
+            return _svcClient.Post<GetLoyaltyRewardsRequest, RewardsResponse>(MobileApiEndpoints.GETLOYALTYREWARDS, new GetLoyaltyRewardsRequest { ScanCode = mobileScancode });
         }
 
         public List<RewardStatus> GetRewardStatus()
         {
             // OrderBy is deferred, so this is an ascending-by-Points query over the response's
             // reward objects, not a copy.
-            var rewardStatus = _svcClient.Post<GetRewardStatusRequest, GetRewardStatusResponse>("v1/getRewardStatus", new GetRewardStatusRequest()).Rewards.OrderBy(x => x.Points);
+            var rewardStatus = _svcClient.Post<GetRewardStatusRequest, GetRewardStatusResponse>(MobileApiEndpoints.GETREWARDSTATUS, new GetRewardStatusRequest()).Rewards.OrderBy(x => x.Points);
 
             // Each tier's range starts one point above the previous tier's threshold. For example,
             // Points 100, 250 and 500 give StartPoints 0, 101 and 251, so the ranges meet without
@@ -90,27 +91,23 @@ namespace Gallevan.Mobile.Core.Services
 
         public UpdateProfileResponse UpdateProfile(string firstname, string lastname, string email, string phone)
         {
-            var response = _svcClient.Put<UpdateProfileRequest, UpdateProfileResponse>("v1/updateProfile", new UpdateProfileRequest { email = email, firstName = firstname, lastName = lastname, phoneNumber = phone });
-            
-
-            return response;
-
+            return _svcClient.Put<UpdateProfileRequest, UpdateProfileResponse>(MobileApiEndpoints.UPDATEPROFILE, new UpdateProfileRequest { email = email, firstName = firstname, lastName = lastname, phoneNumber = phone });
         }
 
         public List<GetHistoryResponse> GetAccountHistory()
         {
-            return _svcClient.Get<GetHistoryRequest, List<GetHistoryResponse>>("v1/getHistory", new GetHistoryRequest());
+            return _svcClient.Get<GetHistoryRequest, List<GetHistoryResponse>>(MobileApiEndpoints.GETHISTORY, new GetHistoryRequest());
         }
 
         public GetHistoryResponse GetAccountHistoryDetail(string transactionId)
         {
-            return _svcClient.Post<GetHistoryDetailPostRequest, GetHistoryResponse>("v1/getHistoryDetails/", new GetHistoryDetailPostRequest() { TransactionId = transactionId });
+            return _svcClient.Post<GetHistoryDetailPostRequest, GetHistoryResponse>(MobileApiEndpoints.GETHISTORYDETAILS, new GetHistoryDetailPostRequest() { TransactionId = transactionId });
         }
 
         public bool ChangePassword(string oldPassword, string newPassword)
         {
             // Only the response's result flag reaches the caller.
-            return _svcClient.Put<MobileChangePasswordRequest, MobileChangePasswordResponse>("v1/changePassword", new MobileChangePasswordRequest 
+            return _svcClient.Put<MobileChangePasswordRequest, MobileChangePasswordResponse>(MobileApiEndpoints.CHANGEPASSWORD, new MobileChangePasswordRequest 
             { oldPassword = oldPassword, newPassword = newPassword }).result;
         }
 
@@ -121,16 +118,16 @@ namespace Gallevan.Mobile.Core.Services
 
         public List<GetStoredCardsResponse> GetStoredCards()
         {
-            return _svcClient.Get<GetStoredCardsRequest, List<GetStoredCardsResponse>>("v1/getStoredCards", new GetStoredCardsRequest());
+            return _svcClient.Get<GetStoredCardsRequest, List<GetStoredCardsResponse>>(MobileApiEndpoints.GETSTOREDCARDS, new GetStoredCardsRequest());
         }
 
         public GetGGE4ParametersResponse GetGGEParams(int value)
         {
             // The amount goes both into the route and, converted to decimal, into the request. The
             // int-to-decimal conversion is exact.
-            var action = $"v1/getGGE4Parameters/{value}";
+            var action = string.Format(MobileApiEndpoints.GETGGE4PARAMETERS, value);
 
-            return _svcClient.Get<GetGGE4ParametersRequest, GetGGE4ParametersResponse>(action, new GetGGE4ParametersRequest() { denomination = (decimal)value });
+            return _svcClient.Get<GetGGE4ParametersRequest, GetGGE4ParametersResponse>(action, new GetGGE4ParametersRequest() { denomination = value });
         }
 
         /// <summary>
@@ -139,7 +136,7 @@ namespace Gallevan.Mobile.Core.Services
         /// </summary>
         public ChargeStoredCardResponse ChargeStoredCard(string cardId, string reloadAmount, string scanCode)
         {
-            return _svcClient.Post<ChargeStoredCardRequest, ChargeStoredCardResponse>("v1/chargeStoredCard", new ChargeStoredCardRequest
+            return _svcClient.Post<ChargeStoredCardRequest, ChargeStoredCardResponse>(MobileApiEndpoints.CHARGESTOREDCARD_POST, new ChargeStoredCardRequest
             {
                 cardID = cardId,
                 reloadAmount = reloadAmount,
@@ -149,7 +146,7 @@ namespace Gallevan.Mobile.Core.Services
 
         public ChargeStoredCardResponse ChargeVisaCheckout(string callId, string reloadAmount, string scanCode)
         {
-            return _svcClient.Post<ChargeVisaCheckoutRequest, ChargeStoredCardResponse>("v1/chargeVisaCheckout", new ChargeVisaCheckoutRequest
+            return _svcClient.Post<ChargeVisaCheckoutRequest, ChargeStoredCardResponse>(MobileApiEndpoints.CHARGEVISACHECKOUT_POST, new ChargeVisaCheckoutRequest
             {
                 callID = callId,
                 reloadAmount = reloadAmount,
@@ -159,52 +156,52 @@ namespace Gallevan.Mobile.Core.Services
 
         public GetAutoRechargeSettingsResponse GetAutoReloadStatus()
         {
-            return _svcClient.Get<GetAutoRechargeSettingsRequest, GetAutoRechargeSettingsResponse>("v1/getAutoRechargeSettings", new GetAutoRechargeSettingsRequest());
+            return _svcClient.Get<GetAutoRechargeSettingsRequest, GetAutoRechargeSettingsResponse>(MobileApiEndpoints.GETAUTORECHARGESETTINGS, new GetAutoRechargeSettingsRequest());
         }
 
         public SetAutoRechargeSettingsResponse SetAutoRechargeSettings(SetAutoRechargeSettingsRequest request)
         {
-            return _svcClient.Put<SetAutoRechargeSettingsRequest, SetAutoRechargeSettingsResponse>("v1/setAutoRechargeSettings", request);
+            return _svcClient.Put<SetAutoRechargeSettingsRequest, SetAutoRechargeSettingsResponse>(MobileApiEndpoints.SETAUTORECHARGESETTINGS, request);
         }
 
         public GetReloadDenominationsResponse GetReloadDenominations()
         {
-            return _svcClient.Get<GetReloadDenominationsRequest, GetReloadDenominationsResponse>("v1/getReloadDenominations", new GetReloadDenominationsRequest());
+            return _svcClient.Get<GetReloadDenominationsRequest, GetReloadDenominationsResponse>(MobileApiEndpoints.GETRELOADDENOMINATIONS, new GetReloadDenominationsRequest());
         }
 
         public void SetUserPIN(string newPIN)
         {
-            var result = _svcClient.Put<SetUserPinRequest, SetUserPinResponse>("v1/setUserPin", new SetUserPinRequest { userPin = newPIN });
+            _svcClient.Put<SetUserPinRequest, SetUserPinResponse>(MobileApiEndpoints.SETUSERPIN, new SetUserPinRequest { userPin = newPIN });
         }
 
         public GetUserPinResponse GetUserPIN()
         {
-            return _svcClient.Post<GetUserPinRequest, GetUserPinResponse>("v1/getUserPin", new GetUserPinRequest());
+            return _svcClient.Post<GetUserPinRequest, GetUserPinResponse>(MobileApiEndpoints.GETUSERPIN, new GetUserPinRequest());
         }
 
         public AdvantageReloadResponse ChargeAdvantage(decimal reloadAmount, string scanCode)
         {
-            return _svcClient.Post<ChargeAdvantageRequest, AdvantageReloadResponse>("v1/chargeAdvantage", new ChargeAdvantageRequest { ReloadAmount = reloadAmount, ScanCode = scanCode });
+            return _svcClient.Post<ChargeAdvantageRequest, AdvantageReloadResponse>(MobileApiEndpoints.CHARGEADVANTAGE, new ChargeAdvantageRequest { ReloadAmount = reloadAmount, ScanCode = scanCode });
         }
 
         public GetMobileScanCodeResponse GetMobileScancode()
         {
-            return _svcClient.Get<GetMobileScanCodesRequest, GetMobileScanCodeResponse>("v1/getMobileScanCode", new GetMobileScanCodesRequest());
+            return _svcClient.Get<GetMobileScanCodesRequest, GetMobileScanCodeResponse>(MobileApiEndpoints.GETMOBILESCANCODE, new GetMobileScanCodesRequest());
         }
 
         public ClaimLoyaltyAwardResponse ClaimLoyalty(string scanCode, string awardId)
         {
-            return _svcClient.Post<ClaimLoyaltyAwardRequest, ClaimLoyaltyAwardResponse>("v1/claimLoyaltyAward", new ClaimLoyaltyAwardRequest() { awardId = awardId, scanCode = scanCode });
+            return _svcClient.Post<ClaimLoyaltyAwardRequest, ClaimLoyaltyAwardResponse>(MobileApiEndpoints.CLAIMLOYALTYAWARD, new ClaimLoyaltyAwardRequest() { awardId = awardId, scanCode = scanCode });
         }
 
         public DeleteStoredCardResponse DeleteCard(string cardId)
         {
-            return _svcClient.Post<DeleteStoredCardRequest, DeleteStoredCardResponse>("v1/deleteStoredCard", new DeleteStoredCardRequest() { cardID = cardId });
+            return _svcClient.Post<DeleteStoredCardRequest, DeleteStoredCardResponse>(MobileApiEndpoints.DELETESTOREDCARD, new DeleteStoredCardRequest() { cardID = cardId });
         }
 
         public ValidateScancodeResponse ValidateScancode(string scancode, string email, string firstname, string lastname, bool isPostRegistration)
         {
-            return _svcClient.Post<ValidateScancodeRequest, ValidateScancodeResponse>("v1/validateScancode", new ValidateScancodeRequest()
+            return _svcClient.Post<ValidateScancodeRequest, ValidateScancodeResponse>(MobileApiEndpoints.VALIDATESCANCODE, new ValidateScancodeRequest()
             {
                 Scancode = scancode,
                 Email = email,
@@ -231,7 +228,7 @@ namespace Gallevan.Mobile.Core.Services
 
             };
                       
-            return _svcClient.Post<AddScancodeRequest, MergeVirtualCardResponse>("v1/mergeScancode", mergeRequest);
+            return _svcClient.Post<AddScancodeRequest, MergeVirtualCardResponse>(MobileApiEndpoints.MERGESCANCODE, mergeRequest);
             
         }
     }

@@ -1,4 +1,5 @@
 using Gallevan.Mobile.Common;
+using Gallevan.Mobile.Common.MobileApi;
 using Gallevan.Mobile.Common.MobileApiModels;
 
 namespace Gallevan.Mobile.Core.Services
@@ -18,7 +19,7 @@ namespace Gallevan.Mobile.Core.Services
         public MobileResetPasswordResponse ForgotPassword(string email)
         {
 
-            return _svcClient.Put<MobileResetPasswordRequest, MobileResetPasswordResponse>("v1/resetPassword",
+            return _svcClient.Put<MobileResetPasswordRequest, MobileResetPasswordResponse>(MobileApiEndpoints.RESETPASSWORD,
                                             new MobileResetPasswordRequest() { email = email });
         }
 
@@ -37,7 +38,7 @@ namespace Gallevan.Mobile.Core.Services
             // set, so the call depends on the credentials the client now holds.
             _svcClient.Authenticate(username, password);
 
-            return _svcClient.Get<AuthenticateRequest, AuthenticateResponse>("v3/authenticate", new AuthenticateRequest());
+            return _svcClient.Get<AuthenticateRequest, AuthenticateResponse>(MobileApiEndpoints.AUTHENTICATE, new AuthenticateRequest());
         }
 
         public void Logout()
@@ -47,7 +48,7 @@ namespace Gallevan.Mobile.Core.Services
 
         public EmailVerificationResponse SendVerifyEmail(string email)
         {
-            return _svcClient.Post<EmailVerificationRequest, EmailVerificationResponse>("v1/emailVerification",
+            return _svcClient.Post<EmailVerificationRequest, EmailVerificationResponse>(MobileApiEndpoints.EMAILVERIFICATIONCODE,
                                                     new EmailVerificationRequest() { Email = email });
         }
     }
