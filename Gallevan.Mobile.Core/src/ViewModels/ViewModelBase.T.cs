@@ -35,7 +35,7 @@ namespace Gallevan.Mobile.Core.ViewModels
         /// version, it sends no messages, sets no error flag, shows no toast on failure, and always
         /// overwrites the scancode.
         /// </summary>
-        public void LoadBalancePoints(IAccountService _accountService)
+        public void LoadBalancePoints(IAccountService accountService)
         {
             try
             {
@@ -48,7 +48,7 @@ namespace Gallevan.Mobile.Core.ViewModels
                         return;
                     }
 
-                    GetBalancePointsResponse response = _accountService.GetBalancePoints(UserProfile.MobileScancode);
+                    GetBalancePointsResponse response = accountService.GetBalancePoints(UserProfile.MobileScancode);
 
                     UserBalance = response.userBalance;
                     UserPoints = response.userPoints;

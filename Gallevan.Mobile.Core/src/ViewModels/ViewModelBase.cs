@@ -8,6 +8,7 @@ using Acr.UserDialogs;
 using Gallevan.Mobile.Common;
 using Gallevan.Mobile.Common.MobileApiModels;
 using Gallevan.Mobile.Core.Helpers;
+using Gallevan.Mobile.Core.Resources;
 using Gallevan.Mobile.Core.Services;
 using MvvmCross;
 using MvvmCross.Commands;
@@ -45,7 +46,7 @@ namespace Gallevan.Mobile.Core.ViewModels
         /// Inactivity limit passed to the session handler: 15 minutes, after which the user is
         /// logged out.
         /// </summary>
-        private TimeSpan timeouteDuration = new TimeSpan(0, 15, 0);
+        private TimeSpan timeoutDuration = new TimeSpan(0, 15, 0);
         public ViewModelBase(IMvxNavigationService navigation, IMvxLogProvider mvxLogProvider, IAppSettings settings, IUserDialogs userDialogs) : base(mvxLogProvider, navigation)
         {
             Settings = settings;
@@ -65,7 +66,7 @@ namespace Gallevan.Mobile.Core.ViewModels
             // later screens resolve this instance.
             _inactivityService = new InActivitySessionHandler();
             Mvx.IoCProvider.RegisterSingleton<IInActivitySessionHandler>(_inactivityService);
-            _inactivityService.Start(timeouteDuration, ExpireApplication);
+            _inactivityService.Start(timeoutDuration, ExpireApplication);
         }
 
         public override void ViewDisappearing()
@@ -282,7 +283,7 @@ namespace Gallevan.Mobile.Core.ViewModels
         /// missing profile or a thrown exception still marks the balance as loaded, and no retry
         /// happens until ReloadBalanceCommand clears it.
         /// </summary>
-        public void LoadBalancePoints(IAccountService _accountService)
+        public void LoadBalancePoints(IAccountService accountService)
         {
             try
             {
@@ -295,7 +296,7 @@ namespace Gallevan.Mobile.Core.ViewModels
                         return;
                     }
 
-                    GetBalancePointsResponse response = _accountService.GetBalancePoints(UserProfile.MobileScancode);
+                    GetBalancePointsResponse response = accountService.GetBalancePoints(UserProfile.MobileScancode);
 
                     // Values are copied even from an errored response; the error flag lets the
                     // view show them as unreliable.
@@ -303,18 +304,18 @@ namespace Gallevan.Mobile.Core.ViewModels
                     UserBalance = response.userBalance;
                     UserPoints = response.userPoints;
 
-                    IMvxMessenger _messenger = Mvx.IoCProvider.Resolve<IMvxMessenger>();
+                    IMvxMessenger messenger = Mvx.IoCProvider.Resolve<IMvxMessenger>();
                     // Subscribers are told only when the scancode actually changes, so a reload
                     // with the same value sends no message.
                     if (UserProfile.MobileScancode != response.ScanCode)
                     {
                         UserProfile.MobileScancode = response.ScanCode;
-                        _messenger.Publish(new ScancodeChangeMessage(this));
+                        messenger.Publish(new ScancodeChangeMessage(this));
                     }
                     if (NeedsActivation != response.needsActivation)
                     {
                         NeedsActivation = response.needsActivation;
-                        _messenger.Publish(new NeedsActivationChangeMessage(this));
+                        messenger.Publish(new NeedsActivationChangeMessage(this));
                     }
 
                     Settings.NeedsActivation = response.needsActivation;
@@ -367,7 +368,7 @@ namespace Gallevan.Mobile.Core.ViewModels
         }
         public ImageSource BackgroundImageSource
         {
-            get => ImageSource.FromResource("Gallevan.Mobile.Core.Resources.Images.launch_background.png", typeof(ViewModelBase).GetTypeInfo().Assembly);
+            get => ImageSource.FromResource(GallevanEmbeddedImages.BACKGROUND_SOURCE, typeof(ViewModelBase).GetTypeInfo().Assembly);
         }
         public MobileUserProfile UserProfile
         {
@@ -387,7 +388,7 @@ namespace Gallevan.Mobile.Core.ViewModels
 
         public ImageSource LogoImageSource
         {
-            get => ImageSource.FromResource("Gallevan.Mobile.Core.Resources.Images.logo.png", typeof(ViewModelBase).GetTypeInfo().Assembly);
+            get => ImageSource.FromResource(GallevanEmbeddedImages.LOGO_SOURCE, typeof(ViewModelBase).GetTypeInfo().Assembly);
         }
 
 
@@ -457,7 +458,7 @@ namespace Gallevan.Mobile.Core.ViewModels
                 // Clears the load-once guard so LoadBalancePoints fetches again.
                 Settings.IsBalanceLoaded = false;
 
-                LoadBalancePoints((IAccountService)Mvx.IoCProvider.Resolve<IAccountService>());
+                LoadBalancePoints(Mvx.IoCProvider.Resolve<IAccountService>());
                 SetBusy(false, "Refreshing data");
 
                 // Shown even when the fetch failed; LoadBalancePoints catches its own errors and
