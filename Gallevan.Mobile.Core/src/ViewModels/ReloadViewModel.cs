@@ -23,8 +23,8 @@ namespace Gallevan.Mobile.Core.ViewModels
     public class ReloadViewModel : ViewModelBase
     {
         /// <summary>
-        /// These three values are the reload amounts that match the tiles. The denomination checks
-        /// in SetReloadDenominations use the same literals.
+        /// These three values are the reload amounts that match the tiles. SetReloadDenominations
+        /// checks the denominations against them.
         /// </summary>
         private int FIRST_TILE_VALUE = 10;
         private int SECOND_TILE_VALUE = 20;
@@ -608,7 +608,7 @@ namespace Gallevan.Mobile.Core.ViewModels
             {
                 if (AutoReloadResponse?.AutoRechargeEnabled ?? false)
                 {
-                    DisableAutoReloadForUserAsync();
+                    DisableAutoReloadForUser();
                     return;
                 }
             }
@@ -767,7 +767,6 @@ namespace Gallevan.Mobile.Core.ViewModels
 
         private async Task UpdateAutoReloadSettingsForUser()
         {
-            SetAutoRechargeSettingsResponse response = new SetAutoRechargeSettingsResponse();
             await Task.Run(async () =>
             {
                 try
@@ -795,22 +794,22 @@ namespace Gallevan.Mobile.Core.ViewModels
                             ReloadThreshold = ThresholdAmount.ToString()
                         };
 
-                        response = _accountService.SetAutoRechargeSettings(request);
+                        var response = _accountService.SetAutoRechargeSettings(request);
                         if (response != null)
                         {
                             UserDialogs.Toast("Auto-Reload Successfully Configured.");
 
                             // The set response is copied into the get shape, so the displayed
                             // status comes from what the server echoed back without another fetch.
-                            GetAutoRechargeSettingsResponse f_response = new GetAutoRechargeSettingsResponse()
+                            GetAutoRechargeSettingsResponse autoReloadSettings = new GetAutoRechargeSettingsResponse()
                             {
                                 AutoRechargeEnabled = response.AutoRechargeEnabled,
                                 CardID = response.CardID,
                                 ReloadAmount = response.ReloadAmount,
                                 ReloadThreshold = response.ReloadThreshold
                             };
-                            AutoReloadResponse = f_response;
-                            SetAutoReloadStatus(f_response);
+                            AutoReloadResponse = autoReloadSettings;
+                            SetAutoReloadStatus(autoReloadSettings);
                             ResetSelectionForAutoReload();
                             await RaiseAllPropertiesChanged();
                         }
@@ -837,10 +836,9 @@ namespace Gallevan.Mobile.Core.ViewModels
         }
 
         /// <summary>
-        /// Despite the name, this runs synchronously. It does nothing unless the server last
-        /// reported auto-reload as enabled.
+        /// This does nothing unless the server last reported auto-reload as enabled.
         /// </summary>
-        public void DisableAutoReloadForUserAsync()
+        public void DisableAutoReloadForUser()
         {
             if (AutoReloadResponse?.AutoRechargeEnabled ?? false)
             {
@@ -862,7 +860,7 @@ namespace Gallevan.Mobile.Core.ViewModels
                         UserDialogs.Toast("Auto-Reload Disabled for the Market user.");
                         AutoReloadToggleStatus = false;
 
-                        GetAutoRechargeSettingsResponse g_response = new GetAutoRechargeSettingsResponse()
+                        GetAutoRechargeSettingsResponse autoReloadSettings = new GetAutoRechargeSettingsResponse()
                         {
                             AutoRechargeEnabled = response.AutoRechargeEnabled,
                             CardID = response.CardID,
@@ -870,8 +868,8 @@ namespace Gallevan.Mobile.Core.ViewModels
                             ReloadThreshold = response.ReloadThreshold
                         };
 
-                        AutoReloadResponse = g_response;
-                        SetAutoReloadStatus(g_response);
+                        AutoReloadResponse = autoReloadSettings;
+                        SetAutoReloadStatus(autoReloadSettings);
                     }
                 }
                 catch (Exception ex)
@@ -975,15 +973,15 @@ namespace Gallevan.Mobile.Core.ViewModels
             {
                 foreach (reloadDenominationsWithBonuses r in denoms.reloadDenominationsWithBonuses)
                 {
-                    if (r.denomination == 10)
+                    if (r.denomination == FIRST_TILE_VALUE)
                     {
                         FirstTileBonus = $"${(r.bonusAmount / 100).ToString("0.##")} Bonus";
                     }
-                    if (r.denomination == 20)
+                    if (r.denomination == SECOND_TILE_VALUE)
                     {
                         SecondTileBonus = $"${(r.bonusAmount / 100).ToString("0.##")} Bonus";
                     }
-                    if (r.denomination == 50)
+                    if (r.denomination == THIRD_TILE_VALUE)
                     {
                         ThirdTileBonus = $"${(r.bonusAmount / 100).ToString("0.##")} Bonus";
                     }
