@@ -70,14 +70,14 @@ namespace Gallevan.Mobile.Core.ViewModels
                     {
                         try
                         {
-                            bool registrationResult = false;
+                            bool passwordChanged = false;
                             // ChangePassword is synchronous, so it runs on a worker thread to keep
                             // the UI responsive; the flag is read only after the await.
                             await Task.Run(() => {
-                                registrationResult = _accountService.ChangePassword(OldPassword, NewPassword);
+                                passwordChanged = _accountService.ChangePassword(OldPassword, NewPassword);
                             });
 
-                            if (registrationResult == false)
+                            if (passwordChanged == false)
                             {
                                 UserDialogs.Alert(
                                     "Password could not be changed. Please check that the old password is correct",

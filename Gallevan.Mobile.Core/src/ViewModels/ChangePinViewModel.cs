@@ -65,7 +65,7 @@ namespace Gallevan.Mobile.Core.ViewModels
                         try
                         {
 
-                            bool registrationResult = false;
+                            bool pinChanged = false;
                             // The flag becomes true as soon as SetUserPIN returns, so the "could
                             // not be changed" alert shows only if that line is changed; failures
                             // arrive through the catch block.
@@ -73,10 +73,10 @@ namespace Gallevan.Mobile.Core.ViewModels
                                 // Only the new PIN is sent; the old PIN is checked on the device
                                 // by the Compare rule against UserPin.
                                 _accountService.SetUserPIN(NewPIN);
-                                registrationResult = true;
+                                pinChanged = true;
                             });
 
-                            if (registrationResult == false)
+                            if (pinChanged == false)
                             {
                                 UserDialogs.Alert(
                                     "PIN could not be changed. Please check that the old PIN is correct",

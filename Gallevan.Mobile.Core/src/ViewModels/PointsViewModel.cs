@@ -24,23 +24,23 @@ namespace Gallevan.Mobile.Core.ViewModels
     public class PointsViewModel : ViewModelBase
     {
         private IAccountService _accountService;
-        private IMvxMessenger _messengerBacking;
+        private IMvxMessenger _messenger;
         /// <summary>
         /// This is exposed as a property that raises change notifications. It holds the messenger
         /// used to publish ShowAdvantageChangeMessage after joining.
         /// </summary>
-        public IMvxMessenger _messenger
+        public IMvxMessenger Messenger
         {
-            get { return _messengerBacking; }
+            get { return _messenger; }
             set
             {
-                if (Equals(_messengerBacking, value))
+                if (Equals(_messenger, value))
                 {
                     return;
                 }
 
-                _messengerBacking = value;
-                RaisePropertyChanged(nameof(_messenger));
+                _messenger = value;
+                RaisePropertyChanged(nameof(Messenger));
             }
         }
         private readonly MvxSubscriptionToken _token;
@@ -53,7 +53,7 @@ namespace Gallevan.Mobile.Core.ViewModels
             mvxLogProvider, settings, userDialogs)
         {
             _accountService = accountSvc;
-            _messenger = messenger;
+            Messenger = messenger;
             string tag = "PointsViewModelCloseTag";
 
             // Same guard as for the close subscription: subscribe only when no CloseAllMessage
@@ -512,7 +512,7 @@ namespace Gallevan.Mobile.Core.ViewModels
                         await RaisePropertyChanged(nameof(ShowAdvantage));
                         await RaisePropertyChanged(nameof(IsAdvantage));
                         await this.RaiseAllPropertiesChanged();
-                        _messenger.Publish(new ShowAdvantageChangeMessage(this));
+                        Messenger.Publish(new ShowAdvantageChangeMessage(this));
                     }
                     catch (Exception ex)
                     {
