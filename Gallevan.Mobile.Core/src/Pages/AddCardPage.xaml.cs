@@ -36,7 +36,7 @@ namespace Gallevan.Mobile.Core.Pages
             {
                 ACViewModel.CloseWithResult(TransactionResultEnum.TRANSACTION_SUCCEEDED);
             }
-            else if (Device.RuntimePlatform == "Android" && e.Url.ToLower().Contains("login.aspx") && e.Url.ToLower().Contains("returnurl"))
+            else if (Device.RuntimePlatform == Device.Android && e.Url.ToLower().Contains("login.aspx") && e.Url.ToLower().Contains("returnurl"))
             {
                 ACViewModel.CloseWithResult(TransactionResultEnum.TRANSACTION_SUCCEEDED);
             }

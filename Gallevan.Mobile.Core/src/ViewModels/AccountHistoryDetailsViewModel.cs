@@ -103,10 +103,9 @@ namespace Gallevan.Mobile.Core.ViewModels
                 else
                     titleType = Details.transactionType;
 
-                string titleValue = string.Empty;
                 // The sign is removed so debits read as positive, e.g. "-12.50" becomes "$12.50"
                 // and the title becomes "PURCHASE: $12.50".
-                titleValue = string.Format("${0}", Details.transactionAmount.Replace("-",""));
+                var titleValue = string.Format("${0}", Details.transactionAmount.Replace("-",""));
                 return $"{titleType.ToUpper()}: {titleValue}";
             }
         }

@@ -97,12 +97,10 @@ namespace Gallevan.Mobile.Core.ViewModels
             // fails the navigation.
             var response = _accountService.GetGGEParams(ReloadDenomination);
 
+            BankUrl = response.x_url;
             // The body must be built from the same response that provides BankUrl, so the posted
             // fields belong to that form address.
-            var encoded = GetParamsPostData(response);
-
-            BankUrl = response.x_url;
-            Encoded = encoded;
+            Encoded = GetParamsPostData(response);
             // This flag is set last, after BankUrl and Encoded, so the view can wait for it before
             // posting.
             GGEParamsLoaded = true;
@@ -140,8 +138,7 @@ namespace Gallevan.Mobile.Core.ViewModels
         /// </summary>
         public void CloseWithResult(TransactionResultEnum result)
         {
-            var message = $"PUBLISH - Message published at {DateTime.Now} - Message - {result}  _ reload amount {ReloadDenomination} ";
-            Log.Trace(message);
+            Log.Trace($"PUBLISH - Message published at {DateTime.Now} - Message - {result}  _ reload amount {ReloadDenomination} ");
 
             // The result is published before this page closes, so subscribers get the amount while
             // the page still exists.

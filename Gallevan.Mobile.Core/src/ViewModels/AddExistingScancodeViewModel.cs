@@ -219,8 +219,7 @@ namespace Gallevan.Mobile.Core.ViewModels
                 // one in its constructor.
                 var messenger = Mvx.IoCProvider.Resolve<IMvxMessenger>();
 
-                var message = $"MERGE PUBLISH EVENT - MergeScancode service call at {DateTime.Now}  scancode to - {Scancode}   ";
-                Log.Trace(message);
+                Log.Trace($"MERGE PUBLISH EVENT - MergeScancode service call at {DateTime.Now}  scancode to - {Scancode}   ");
 
                 // The message carries the validated response, the existing-user flag and the code,
                 // so subscribers need no further call.

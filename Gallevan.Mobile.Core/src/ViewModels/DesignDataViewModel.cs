@@ -26,16 +26,16 @@ namespace Gallevan.Mobile.Core.ViewModels
         {
             public ObservableCollection<OffersData> Offers { get; set; } = new ObservableCollection<OffersData>()
             {
-                new OffersData {Name = "test 1", DiscountTypeId = 2, Amount = 20, Description = "some long text for description", EndDate = DateTime.Now.AddDays(1)},
-                new OffersData {Name = "test 2", DiscountTypeId = 2, Amount = 20, Description = "some long text for description", EndDate = DateTime.Now.AddDays(1)},
-                new OffersData {Name = "test 3", DiscountTypeId = 3, Amount = 20, Description = "some long text for description", EndDate = DateTime.Now.AddDays(1)},
-                new OffersData {Name = "test 4", DiscountTypeId = 3, Amount = 20, Description = "some long text for description", EndDate = DateTime.Now.AddDays(1)},
-                new OffersData {Name = "test 5", DiscountTypeId = 3, Amount = 20, Description = "some long text for description ome long text for description ome long text for description ome long text for description", EndDate = DateTime.Now.AddDays(1)},
-                new OffersData {Name = "test 1", DiscountTypeId = 2, Amount = 20, Description = "some long text for description", EndDate = DateTime.Now.AddDays(1)},
-                new OffersData {Name = "test 2", DiscountTypeId = 2, Amount = 20, Description = "some long text for description", EndDate = DateTime.Now.AddDays(1)},
-                new OffersData {Name = "test 3", DiscountTypeId = 3, Amount = 20, Description = "some long text for description", EndDate = DateTime.Now.AddDays(1)},
-                new OffersData {Name = "test 4", DiscountTypeId = 3, Amount = 20, Description = "some long text for description", EndDate = DateTime.Now.AddDays(1)},
-                new OffersData {Name = "test 5", DiscountTypeId = 3, Amount = 20, Description = "some long text for description ome long text for description ome long text for description ome long text for description", EndDate = DateTime.Now.AddDays(1)}
+                new OffersData {Name = "test 1", DiscountTypeId = (int)DiscountType.AMOUNT, Amount = 20, Description = "some long text for description", EndDate = DateTime.Now.AddDays(1)},
+                new OffersData {Name = "test 2", DiscountTypeId = (int)DiscountType.AMOUNT, Amount = 20, Description = "some long text for description", EndDate = DateTime.Now.AddDays(1)},
+                new OffersData {Name = "test 3", DiscountTypeId = (int)DiscountType.PERCENTAGE, Amount = 20, Description = "some long text for description", EndDate = DateTime.Now.AddDays(1)},
+                new OffersData {Name = "test 4", DiscountTypeId = (int)DiscountType.PERCENTAGE, Amount = 20, Description = "some long text for description", EndDate = DateTime.Now.AddDays(1)},
+                new OffersData {Name = "test 5", DiscountTypeId = (int)DiscountType.PERCENTAGE, Amount = 20, Description = "some long text for description ome long text for description ome long text for description ome long text for description", EndDate = DateTime.Now.AddDays(1)},
+                new OffersData {Name = "test 1", DiscountTypeId = (int)DiscountType.AMOUNT, Amount = 20, Description = "some long text for description", EndDate = DateTime.Now.AddDays(1)},
+                new OffersData {Name = "test 2", DiscountTypeId = (int)DiscountType.AMOUNT, Amount = 20, Description = "some long text for description", EndDate = DateTime.Now.AddDays(1)},
+                new OffersData {Name = "test 3", DiscountTypeId = (int)DiscountType.PERCENTAGE, Amount = 20, Description = "some long text for description", EndDate = DateTime.Now.AddDays(1)},
+                new OffersData {Name = "test 4", DiscountTypeId = (int)DiscountType.PERCENTAGE, Amount = 20, Description = "some long text for description", EndDate = DateTime.Now.AddDays(1)},
+                new OffersData {Name = "test 5", DiscountTypeId = (int)DiscountType.PERCENTAGE, Amount = 20, Description = "some long text for description ome long text for description ome long text for description ome long text for description", EndDate = DateTime.Now.AddDays(1)}
             };
 
             public ObservableCollection<ReloadData> Reloads { get; set; } = new ObservableCollection<ReloadData>

@@ -60,7 +60,7 @@ namespace Gallevan.Mobile.Core.ViewModels
 							await Task.Run(async () =>
 							{
 								SetBusy(true, "Emailing");
-								var response = _authenticationService.ForgotPassword(Email);
+								_authenticationService.ForgotPassword(Email);
                                 UserDialogs.Toast("Email Sent", TimeSpan.FromSeconds(3));
 								SetBusy(false, "Emailing");
 								await NavigationService.Navigate<LoginViewModel>();

@@ -27,7 +27,7 @@ namespace Gallevan.Mobile.Core.ViewModels
 			_accountService = accountSvc;
 			// The tags keep one handler per message type across instances; a later instance leaves
 			// its token null.
-			var closeTag = "OffersViewMOdelCloseTag";
+			var closeTag = "OffersViewModelCloseTag";
 			if (!messenger.HasSubscriptionsForTag<CloseAllMessage>(closeTag))
 				_token = messenger.SubscribeOnMainThread<CloseAllMessage>(Close, tag: closeTag);
 			var needsTag = "OffersViewModelActivationChangeTag";
@@ -80,10 +80,9 @@ namespace Gallevan.Mobile.Core.ViewModels
 			try
 			{
 				IsRefreshing = true;
-				var offers = _accountService.GetOffers();
 				// The setter compares references: a new list always raises a change, the same list
 				// instance never does.
-				Offers = offers;
+				Offers = _accountService.GetOffers();
 			}
 			catch (Exception exc)
 			{

@@ -77,8 +77,7 @@ namespace Gallevan.Mobile.Core.ViewModels
                     {
                         // The trace holds the full validation response, the incoming scancode and
                         // the current one, so each merge attempt can be matched to its inputs.
-                        var str = $"MERGE CALL  - MergeScancode service call at {DateTime.Now} ScancodeResp {JsonConvert.SerializeObject(msg.ScancodeResponse)} - scancode to - {msg.Scancode}  _ scancode to {Scancode} ";
-                        Log.Trace(str);
+                        Log.Trace($"MERGE CALL  - MergeScancode service call at {DateTime.Now} ScancodeResp {JsonConvert.SerializeObject(msg.ScancodeResponse)} - scancode to - {msg.Scancode}  _ scancode to {Scancode} ");
                         // Merges msg.Scancode into the account identified by the current Scancode.
                         // The result reports success, or carries an ErrorMessage to show.
                         var mergeresult = _accountService.MergeScancode(msg.ScancodeResponse, msg.Scancode,
