@@ -121,13 +121,13 @@ namespace Gallevan.Mobile.Core.Services
             return _svcClient.Get<GetStoredCardsRequest, List<GetStoredCardsResponse>>(MobileApiEndpoints.GETSTOREDCARDS, new GetStoredCardsRequest());
         }
 
-        public GetGGE4ParametersResponse GetGGEParams(int value)
+        public GetGGE4ParametersResponse GetGGEParams(int denomination)
         {
             // The amount goes both into the route and, converted to decimal, into the request. The
             // int-to-decimal conversion is exact.
-            var action = string.Format(MobileApiEndpoints.GETGGE4PARAMETERS, value);
+            var action = string.Format(MobileApiEndpoints.GETGGE4PARAMETERS, denomination);
 
-            return _svcClient.Get<GetGGE4ParametersRequest, GetGGE4ParametersResponse>(action, new GetGGE4ParametersRequest() { denomination = value });
+            return _svcClient.Get<GetGGE4ParametersRequest, GetGGE4ParametersResponse>(action, new GetGGE4ParametersRequest() { denomination = denomination });
         }
 
         /// <summary>

@@ -41,7 +41,7 @@ namespace Gallevan.Mobile.Core.Services
 
         GetMobileScanCodeResponse GetMobileScancode();
 
-        GetGGE4ParametersResponse GetGGEParams(int value);
+        GetGGE4ParametersResponse GetGGEParams(int denomination);
 
         GetReloadDenominationsResponse GetReloadDenominations();
 

@@ -79,9 +79,9 @@ namespace Gallevan.Mobile.Core.ViewModels
 
             // MessagingCenter keeps this subscription until an Unsubscribe call with the same
             // subscriber and message.
-            MessagingCenter.Subscribe<ReloadPage, bool>(this, "AutoReloadConfigToggled", (obj, data) =>
+            MessagingCenter.Subscribe<ReloadPage, bool>(this, "AutoReloadConfigToggled", (obj, isToggled) =>
             {
-                ConfigureUpdateAutoReloadStatus(data);
+                ConfigureUpdateAutoReloadStatus(isToggled);
             });
         }
 
@@ -602,9 +602,9 @@ namespace Gallevan.Mobile.Core.ViewModels
         /// response comes back. In every other case, including true, the local toggle simply goes
         /// off.
         /// </summary>
-        public void ConfigureUpdateAutoReloadStatus(Boolean data)
+        public void ConfigureUpdateAutoReloadStatus(Boolean isToggled)
         {
-            if (!data)
+            if (!isToggled)
             {
                 if (AutoReloadResponse?.AutoRechargeEnabled ?? false)
                 {
@@ -714,9 +714,9 @@ namespace Gallevan.Mobile.Core.ViewModels
         /// <summary>
         /// The threshold text is parsed with Convert.ToDecimal, so it must be numeric.
         /// </summary>
-        private async Task ConfigureUpdateAutoReload(Boolean data)
+        private async Task ConfigureUpdateAutoReload(Boolean isToggled)
         {
-            if (data && SelectedThreshold is string s && !string.IsNullOrEmpty(s))
+            if (isToggled && SelectedThreshold is string s && !string.IsNullOrEmpty(s))
             {
                 ThresholdAmount = Convert.ToDecimal(SelectedThreshold);
                 await UpdateAutoReloadSettingsForUser();
